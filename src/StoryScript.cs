@@ -368,10 +368,11 @@ public class StoryScript : MonoBehaviour {
 		}
 	}
 
-	public void ShowTalkBox(string Name,string Text,Color bg,float timeScale,float time){
+	public void ShowTalkBox(string Name,string Text,Color bg,float timeScale = 1,float time = 0){
 		// Each talk box is a fresh copy of the TalkBox template under the same parent; fadeOut
 		// destroys it because isTalkbox is set.
 		StoryBlock talkbox = new StoryBlock (Object.Instantiate (TalkBox, TalkBox.transform.position, Quaternion.identity, TalkBox.transform.parent));
+		talkbox.isTalkbox = true;
 		talkbox.timeScale = timeScale;
 		talkbox.Time = time;
 		talkbox.Block.transform.Find("BigText").GetComponent<Text>().text = Name;
