@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+/// <summary>The game started through the host, with a save folder of its own, driven by typed commands.</summary>
+public sealed class Session : IDisposable
+{
+    readonly string folder = Path.Combine(Path.GetTempPath(), "runner-test-" + Guid.NewGuid().ToString("N"));
+    readonly StringWriter output = new StringWriter();
+    readonly GameHost host;
+
+    public Session()
+    {
+        host = new GameHost(output);
+        host.Start(folder);
+    }
+
+    public static GameFunction Player { get { return GameFunction.instance; } }
+    public static LevelScript Level { get { return MenuScript.instance.RunObject.GetComponent<LevelScript>(); } }
+
+    /// <summary>A new start of the program on the same save.</summary>
+    public void Restart()
+    {
+        EngineHost.Quit();
+        host.Start(folder);
+    }
+
+    /// <summary>A player who has seen the story, saved by the game, then a new start: the menu is open.</summary>
+    public static Session PastTheStory(Action<GameFunction> setup = null)
+    {
+        Session s = new Session();
+        StoryScript.instance.storyState = StoryScript.SS.FINISHED;
+        if (setup != null) setup(Player);
+        s.Restart();
+        return s;
+    }
+
+    /// <summary>Runs the commands and gives what the host printed for them.</summary>
+    public string Do(params string[] commands)
+    {
+        int from = output.GetStringBuilder().Length;
+        foreach (string command in commands) host.Run(command);
+        return output.ToString().Substring(from);
+    }
+
+    public void Dispose()
+    {
+        Assert0Exceptions();
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+    }
+
+    void Assert0Exceptions()
+    {
+        if (EngineHost.Exceptions > 0) throw new Exception("the scripts threw " + EngineHost.Exceptions + " exception(s):\n" + output);
+    }
+}
