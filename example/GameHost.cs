@@ -28,6 +28,7 @@ public class GameHost
     {
         Application.persistentDataPath = saveFolder ?? SaveFolder();
         Scene.Build();
+        Application.logMessageReceived += (message, stack, type) => output.WriteLine(message);
         Wait(1f);
     }
 
@@ -181,7 +182,10 @@ public class GameHost
         output.WriteLine("GameMode: " + g.GameMode + "  Name: " + g.Name + "  Coin: " + g.Coin + "  Gem: " + g.Gem + "  Pill: " + g.Pill);
         output.WriteLine("Level: " + g.Level + "  Exp: " + g.ExpNow + " of " + g.ExpNext + "  Atk: " + g.Atk + "  Def: " + g.Def);
         output.WriteLine("Score: " + level.Score + "  StuckTime: " + p.StuckTime.ToString("0.00", CultureInfo.InvariantCulture) + "  Damaged: " + p.Damaged
-            + "  Wearing: " + p.Weapon.Name + ", " + p.Body.Name + "  Inventory: " + g.Inventory.Count + " items");
-        output.WriteLine("Story: " + StoryScript.instance.storyState + "  TimeScale: " + Time.timeScale);
+            + "  Sleepy: " + p.anim.GetLayerWeight(1).ToString("0.00", CultureInfo.InvariantCulture));
+        output.WriteLine("Wearing: " + p.Weapon.Name + ", " + p.Body.Name + "  Inventory: " + g.Inventory.Count + " items");
+        AudioSource music = MenuScript.instance.audioSource;
+        output.WriteLine("Story: " + StoryScript.instance.storyState + "  TimeScale: " + Time.timeScale
+            + "  Music: " + (music.isPlaying ? music.clip.name : "none") + "  Boy at " + p.transform.position);
     }
 }

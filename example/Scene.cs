@@ -133,6 +133,7 @@ public static class Scene
         player.Coin = 200;
         player.Gem = 20;
         player.Pill = 5;
+        player.lastPracticeLevel = player.unlockedLevel = 1;
         player.Weaponlist = Equipment();
         player.SideNoti = Prefab("SideNoti", typeof(RectTransform), typeof(Text));
         player.FlyingNoti = Prefab("FlyingNoti", typeof(RectTransform), typeof(Text));

@@ -42,9 +42,12 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return EngineHost.KeyDown(key); }
     }
 
+    public enum LogType { Log, Exception }
+
+    /// <summary>To the listeners of Application.logMessageReceived, else to the console.</summary>
     public static class Debug
     {
-        public static void Log(object message) { Console.WriteLine(message); }
+        public static void Log(object message) { Application.Log(message + "", LogType.Log); }
     }
 
     public static class Resources
@@ -79,6 +82,15 @@ namespace UnityEngine
         /// <summary>The host sets it; the phone would give the app's own folder.</summary>
         public static string persistentDataPath { get; set; } = "save";
         public static void Quit() { EngineHost.Quit(); }
+
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        public static event LogCallback logMessageReceived;
+        internal static void ClearLog() { logMessageReceived = null; }
+        internal static void Log(string message, LogType type)
+        {
+            if (logMessageReceived == null) Console.WriteLine(message);
+            else logMessageReceived(message, "", type);
+        }
     }
 
     public static class QualitySettings
