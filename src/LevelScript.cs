@@ -563,6 +563,7 @@ public class LevelScript : MonoBehaviour {
 		if (bossScript.HPLeft <= 0){
 			HPBar.GetComponent<RectTransform>().sizeDelta = new Vector2(0,barsize.y);
 			HPtxt.GetComponent<Text>().text = 0 + "";
+			RoundLeft = 0;
 
 			inDeadScreen = true;
 			//Re=Boss
@@ -592,7 +593,7 @@ public class LevelScript : MonoBehaviour {
 			yield return GameFunction.WaitTime[6]; //Slowmotion of Boss before back
 		}
 		// One item for each health bar destroyed in this fight, whether the fight ends in a win or
-		// a death. RoundLeft is set to its final value inside the loop before this.
+		// a death. RoundLeft is set to its final value inside the loop, or to 0 above on a win.
 		while (TotalRound - RoundLeft > 0){
 			GiveItemFromMiniGame(1);
 			TotalRound--;

@@ -35,12 +35,22 @@ public sealed class Session : IDisposable
         return s;
     }
 
+    /// <summary>All that the host has printed.</summary>
+    public string Output { get { return output.ToString(); } }
+
     /// <summary>Runs the commands and gives what the host printed for them.</summary>
     public string Do(params string[] commands)
     {
         int from = output.GetStringBuilder().Length;
         foreach (string command in commands) host.Run(command);
         return output.ToString().Substring(from);
+    }
+
+    /// <summary>Runs frames until the condition holds, for ten seconds at the most.</summary>
+    public void WaitFor(Func<bool> condition)
+    {
+        for (int i = 0; i < 300 && !condition(); i++) Do("wait 0.0333");
+        if (!condition()) throw new Exception("waited ten seconds in vain:\n" + output);
     }
 
     public void Dispose()
