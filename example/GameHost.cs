@@ -26,10 +26,16 @@ public class GameHost
 
     public void Start(string saveFolder = null)
     {
+        Load(saveFolder);
+        Wait(1f);
+    }
+
+    /// <summary>Loads the scene; the first frame has not run yet.</summary>
+    public void Load(string saveFolder)
+    {
         Application.persistentDataPath = saveFolder ?? SaveFolder();
         Scene.Build();
         Application.logMessageReceived += (message, stack, type) => output.WriteLine(message);
-        Wait(1f);
     }
 
     public void Wait(float seconds)
@@ -69,8 +75,8 @@ public class GameHost
     /// <summary>An active object by name, or any object by its path of names from a root ("A/B/C", "C[1]" for the second C).</summary>
     public static GameObject Find(string spec)
     {
-        if (!spec.Contains('/')) return GameObject.Find(spec);
-        GameObject found = null;
+        GameObject found = spec.Contains('/') ? null : GameObject.Find(spec);
+        if (found != null) return found;
         foreach (string part in spec.Split('/'))
         {
             Match m = Regex.Match(part, @"^(.*?)(?:\[(\d+)\])?$");
@@ -95,7 +101,12 @@ public class GameHost
         List<string> w = Words(line);
         if (w.Count == 0) return;
         output.WriteLine("> " + line);
-        if (Act(w)) Wait(Scene.FrameTime);
+        bool input = false;
+        try { input = Act(w); }
+        catch (Exception e) when (!(e is FormatException || e is ArgumentException)) { EngineHost.LogException(e); input = true; }
+        catch (Exception e) { output.WriteLine("could not read that: " + e.Message); }
+        if (input) Wait(Scene.FrameTime);
+        if (EngineHost.HasQuit) output.WriteLine("the game has quit");
     }
 
     bool Act(List<string> w)

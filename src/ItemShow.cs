@@ -70,7 +70,7 @@ public class ItemShow : MonoBehaviour
 		// Close() may fire before the button appears; the coroutine still waits for the flash to
 		// finish first.
 		close = true;
-		if (LevelScript.instance.inMiniGame)
+		if (LevelScript.instance != null && LevelScript.instance.inMiniGame)
 		{
 			LevelScript.instance.inMiniGame = false;
 			PlayerScript.instance.FreezeChar = false;

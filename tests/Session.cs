@@ -18,20 +18,22 @@ public sealed class Session : IDisposable
     public static GameFunction Player { get { return GameFunction.instance; } }
     public static LevelScript Level { get { return MenuScript.instance.RunObject.GetComponent<LevelScript>(); } }
 
-    /// <summary>A new start of the program on the same save.</summary>
-    public void Restart()
+    /// <summary>A new start of the program on the same save; atStart runs before its first frame.</summary>
+    public void Restart(Action atStart = null)
     {
         EngineHost.Quit();
-        host.Start(folder);
+        host.Load(folder);
+        if (atStart != null) atStart();
+        host.Wait(1f);
     }
 
     /// <summary>A player who has seen the story, saved by the game, then a new start: the menu is open.</summary>
-    public static Session PastTheStory(Action<GameFunction> setup = null)
+    public static Session PastTheStory(Action<GameFunction> setup = null, Action atStart = null)
     {
         Session s = new Session();
         StoryScript.instance.storyState = StoryScript.SS.FINISHED;
         if (setup != null) setup(Player);
-        s.Restart();
+        s.Restart(atStart);
         return s;
     }
 
