@@ -6,7 +6,7 @@ public class LightFade : MonoBehaviour
     public float minimum;
     public float maximum = 1.0f;
     public float speed = 5.0f;
-    public float threshold = 1e-45f;
+    public float threshold = 0.01f;
     public bool faded;
     private int i; 
     private Color nextColor;
