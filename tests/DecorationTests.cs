@@ -16,15 +16,21 @@ public class DecorationTests
 
     static T Decoration<T>(string name) where T : Component { return GameHost.Find("RunObject/" + name).GetComponent<T>(); }
 
+    /// <summary>How much the value grows in a second of the run.</summary>
+    static float GrowthInASecond(Session s, System.Func<float> value)
+    {
+        float before = value();
+        s.Do("wait 1");
+        return value() - before;
+    }
+
     [Fact]
     public void ACloudDriftsAtAFifthOfItsSpeed_AndWrapsToTheOtherBound()
     {
         using (Session s = Run())
         {
             Transform cloud = Decoration<Transform>("Cloud");
-            float x = cloud.localPosition.x;
-            s.Do("wait 1");
-            Assert.InRange(cloud.localPosition.x - x, 0.19f, 0.21f);
+            Assert.InRange(GrowthInASecond(s, () => cloud.localPosition.x), 0.19f, 0.21f);
             cloud.localPosition = new Vector3(10.01f, 0, 0);
             s.Do("wait 0.1");
             Assert.InRange(cloud.localPosition.x, -10f, -9.9f);
@@ -74,9 +80,7 @@ public class DecorationTests
         using (Session s = Run())
         {
             Transform mill = Decoration<Transform>("Windmill");
-            float z = mill.eulerAngles.z;
-            s.Do("wait 1");
-            Assert.InRange(mill.eulerAngles.z - z, 89f, 91f);
+            Assert.InRange(GrowthInASecond(s, () => mill.eulerAngles.z), 89f, 91f);
         }
     }
 
@@ -86,9 +90,7 @@ public class DecorationTests
         using (Session s = Run())
         {
             Material stars = Decoration<Renderer>("Stars").materials[0];
-            float x = stars.GetTextureOffset("_MainTex").x;
-            s.Do("wait 1");
-            Assert.InRange(stars.GetTextureOffset("_MainTex").x - x, 0.99f, 1.01f);
+            Assert.InRange(GrowthInASecond(s, () => stars.GetTextureOffset("_MainTex").x), 0.99f, 1.01f);
         }
     }
 
