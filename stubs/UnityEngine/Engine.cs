@@ -4,8 +4,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Serialization;
+using System.Text.Json.Serialization.Metadata;
 
 namespace UnityEngine
 {
@@ -55,7 +57,7 @@ namespace UnityEngine
         public static Object Load(string path) { return EngineHost.LoadResource(path); }
     }
 
-    /// <summary>Public fields (and [SerializeField] ones), through System.Text.Json; engine objects are written as null.</summary>
+    /// <summary>Through System.Text.Json; engine objects are written as null.</summary>
     public static class JsonUtility
     {
         class ObjectReference : JsonConverter<Object>
@@ -67,9 +69,24 @@ namespace UnityEngine
 
         static JsonSerializerOptions Options(bool pretty)
         {
-            JsonSerializerOptions o = new JsonSerializerOptions { IncludeFields = true, WriteIndented = pretty };
+            JsonSerializerOptions o = new JsonSerializerOptions { WriteIndented = pretty, TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { FieldsOnly } } };
             o.Converters.Add(new ObjectReference());
             return o;
+        }
+
+        /// <summary>Unity's rule: the public and [SerializeField] fields, no properties.</summary>
+        static void FieldsOnly(JsonTypeInfo info)
+        {
+            if (info.Kind != JsonTypeInfoKind.Object) return;
+            info.Properties.Clear();
+            foreach (FieldInfo f in info.Type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false))) continue;
+                JsonPropertyInfo p = info.CreateJsonPropertyInfo(f.FieldType, f.Name);
+                p.Get = f.GetValue;
+                p.Set = f.SetValue;
+                info.Properties.Add(p);
+            }
         }
 
         public static string ToJson(object obj) { return ToJson(obj, false); }
