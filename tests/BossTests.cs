@@ -24,8 +24,7 @@ public class BossTests
     /// <summary>The boy crosses RightBound from the lower lane: the attack begins once he is back near the middle.</summary>
     static void Attack(Session s)
     {
-        Transform boy = PlayerScript.instance.transform;
-        boy.position = new Vector3(Session.Level.RightBound + 0.1f, boy.position.y, 0);
+        Session.PastRightBound();
         s.WaitFor(() => PlayerScript.instance.FreezeChar);
     }
 

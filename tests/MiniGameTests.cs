@@ -12,8 +12,7 @@ public class MiniGameTests
         s.Do("tap Window", "wait 3.2");
         Session.Level.forceMiniGame = which;
         Session.Level.LevelPass = 4;
-        Transform boy = PlayerScript.instance.transform;
-        boy.position = new Vector3(Session.Level.RightBound + 0.1f, boy.position.y, 0);
+        Session.PastRightBound();
         s.Do("wait 0.1");
         Session.Level.forceMiniGame = -2;
         return s;
@@ -61,8 +60,7 @@ public class MiniGameTests
 
             Session.Level.forceMiniGame = 0;
             Session.Level.LevelPass = 4;
-            Transform boy = PlayerScript.instance.transform;
-            boy.position = new Vector3(Session.Level.RightBound + 0.1f, boy.position.y, 0);
+            Session.PastRightBound();
             s.Do("wait 0.1");
             game = GameObject.Find("MINIGAME1").GetComponent<TapHazardMiniGame>();
             s.WaitFor(() => game.Timer >= 10);

@@ -7,8 +7,7 @@ public class RunTests
     /// <summary>Puts the boy past RightBound and runs a second of frames.</summary>
     static string Cross(Session s)
     {
-        Transform boy = PlayerScript.instance.transform;
-        boy.position = new Vector3(Session.Level.RightBound + 0.1f, boy.position.y, 0);
+        Session.PastRightBound();
         return s.Do("wait 1");
     }
 

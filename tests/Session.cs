@@ -48,6 +48,13 @@ public sealed class Session : IDisposable
         return output.ToString().Substring(from);
     }
 
+    /// <summary>Puts the boy just past RightBound, where the run or the fight takes him to the next lane.</summary>
+    public static void PastRightBound()
+    {
+        Transform boy = PlayerScript.instance.transform;
+        boy.position = new Vector3(Level.RightBound + 0.1f, boy.position.y, 0);
+    }
+
     /// <summary>Runs frames until the condition holds, for ten seconds at the most.</summary>
     public void WaitFor(Func<bool> condition)
     {
