@@ -103,10 +103,19 @@ public class GameHost
         output.WriteLine("> " + line);
         bool input = false;
         try { input = Act(w); }
-        catch (Exception e) when (!(e is FormatException || e is ArgumentException)) { EngineHost.LogException(e); input = true; }
-        catch (Exception e) { output.WriteLine("could not read that: " + e.Message); }
+        catch (Unreadable e) { output.WriteLine("could not read that: " + e.Message); }
+        catch (Exception e) { EngineHost.LogException(e); input = true; }
         if (input) Wait(Scene.FrameTime);
         if (EngineHost.HasQuit) output.WriteLine("the game has quit");
+    }
+
+    /// <summary>The host's own reading of a command failed; what the game's scripts throw is theirs and is logged.</summary>
+    class Unreadable : Exception { public Unreadable(string message) : base(message) { } }
+
+    static float Number(List<string> w, int i)
+    {
+        if (w.Count > i && float.TryParse(w[i], NumberStyles.Float, CultureInfo.InvariantCulture, out float f)) return f;
+        throw new Unreadable(w[0] + " wants a number");
     }
 
     bool Act(List<string> w)
@@ -115,7 +124,7 @@ public class GameHost
         switch (w[0])
         {
             case "wait":
-                Wait(float.Parse(arg, CultureInfo.InvariantCulture));
+                Wait(Number(w, 1));
                 output.WriteLine("waited " + arg + " s");
                 return false;
             case "tap":
@@ -133,7 +142,8 @@ public class GameHost
                 else { button.onClick.Invoke(); output.WriteLine("clicked " + arg); }
                 return true;
             case "key":
-                EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));
+                if (!Enum.TryParse(arg, out KeyCode key)) throw new Unreadable("no key " + arg);
+                EngineHost.PressKey(key);
                 output.WriteLine("pressed " + arg);
                 return true;
             case "touch":
@@ -143,12 +153,13 @@ public class GameHost
                 output.WriteLine(done ? w[0] + "ed " + arg + " and " + w[2] : "no contact: both need to be active with an enabled collider");
                 return true;
             case "flick":
-                Vector2 to = new Vector2(float.Parse(arg, CultureInfo.InvariantCulture), float.Parse(w[2], CultureInfo.InvariantCulture));
+                Vector2 to = new Vector2(Number(w, 1), Number(w, 2));
                 Say(Camera.main.GetComponent<FlickGesture>(), "flick", to.ToString(), g => g.Flick(Vector2.zero, to));
                 return true;
             case "rub":
                 TransformGesture area = UnityEngine.Object.FindObjectsOfType<TransformGesture>().FirstOrDefault();
-                Say(area, "rub", arg + " times", g => { for (int i = 0; i < int.Parse(arg); i++) g.Move(); });
+                int moves = (int)Number(w, 1);
+                Say(area, "rub", arg + " times", g => { for (int i = 0; i < moves; i++) g.Move(); });
                 return true;
             case "show":
                 Show(arg);
@@ -182,7 +193,23 @@ public class GameHost
         Button button = t.GetComponent<Button>();
         if (text != null) output.WriteLine(path + ": " + text.text.Replace("\n", " | "));
         if (button != null) output.WriteLine(path + " [button" + (button.interactable ? "" : ", not interactable") + "]");
-        foreach (Transform child in t) Walk(child, path + "/" + child.name);
+        Image image = t.GetComponent<Image>();
+        if (image != null && image.sprite != null && !string.IsNullOrEmpty(image.sprite.name)) output.WriteLine(path + " [sprite " + image.sprite.name + "]");
+        MiniGame3 wheel = t.GetComponent<MiniGame3>();
+        if (wheel != null) output.WriteLine(path + ": the wheel has " + wheel.cTop + " on top, " + wheel.cBot + " below");
+        if (t.GetComponent<BallScript>() != null)
+            output.WriteLine(path + ": a " + Colour(t.GetComponent<Renderer>().material.color) + " ball, "
+                + (t.position.y > t.parent.GetComponent<MiniGame3>().Wheel.position.y ? "above" : "below") + " the wheel");
+        foreach (Transform child in t)
+        {
+            int n = t.Cast<Transform>().TakeWhile(c => c != child).Count(c => c.name == child.name);
+            Walk(child, path + "/" + child.name + (n > 0 ? "[" + n + "]" : ""));
+        }
+    }
+
+    static string Colour(Color c)
+    {
+        return c.Equals(Color.red) ? "red" : c.Equals(Color.green) ? "green" : c.Equals(Color.white) ? "white" : c.ToString();
     }
 
     void State()
@@ -198,5 +225,7 @@ public class GameHost
         AudioSource music = MenuScript.instance.audioSource;
         output.WriteLine("Story: " + StoryScript.instance.storyState + "  TimeScale: " + Time.timeScale
             + "  Music: " + (music.isPlaying ? music.clip.name : "none") + "  Boy at " + p.transform.position);
+        Transform lane = level.gameObject.activeInHierarchy ? level.transform.Cast<Transform>().LastOrDefault(t => t.name.EndsWith(" Lane:" + level.CurrentLane)) : null;
+        if (lane != null) output.WriteLine("Lane: RunObject/" + lane.name);
     }
 }

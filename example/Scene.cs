@@ -219,7 +219,7 @@ public static class Scene
         Btn(scroll, "BuyBtn_Gem", null).interactable = false;
         Btn(scroll, "BuyBtn_Money", null).gameObject.SetActive(false);
         menu.ShopList = ShopList;
-        menu.ShopListSprite = ShopList.Select(s => new Sprite()).ToArray();
+        menu.ShopListSprite = ShopList.Select(s => new Sprite { name = s }).ToArray();
         Set(menu, "ShopPanel", shop);
 
         GameObject status = Window("StatusPanel", null, () => menu.openStatus(false));

@@ -98,6 +98,7 @@ public class MenuTests
             Assert.Equal(2, Session.Player.Inventory.Count);
             Assert.True(Session.Player.Inventory.Last().Rarity >= 3);
             Assert.Equal(2, Session.Player.a_maxItem);
+
         }
     }
 
@@ -192,17 +193,24 @@ public class MenuTests
 
     class Milestone : IQuestMilestone
     {
-        public byte[] CompletionRewardData { get { return System.Text.Encoding.UTF8.GetBytes("Coin=50|Gem=5"); } }
+        public string reward = "Coin=50|Gem=5";
+        public byte[] CompletionRewardData { get { return System.Text.Encoding.UTF8.GetBytes(reward); } }
     }
 
     [Fact]
-    public void AClaimedQuestMilestoneCreditsItsReward_WhenSignedIn()
+    public void AClaimedQuestMilestoneCreditsItsReward_WhenSignedIn_UpToAMalformedAmount()
     {
         using (Session s = Session.PastTheStory(null, () => Social.localUser.SignInForTest()))
         {
             PlayGamesPlatform.Instance.Quests.HandOverForTest(QuestUiResult.UserRequestsMilestoneClaiming, null, new Milestone());
             s.Do("key Escape", "click OptionPanel/QuestBtn");
             Assert.Equal((250, 25), (Session.Player.Coin, Session.Player.Gem));
+
+            // int.Parse throws on "five": the game's exception, logged by the engine, not a command the host could not read.
+            PlayGamesPlatform.Instance.Quests.HandOverForTest(QuestUiResult.UserRequestsMilestoneClaiming, null, new Milestone { reward = "Coin=50|Gem=five" });
+            s.ExpectedExceptions = 1;
+            Assert.Contains("FormatException", s.Do("click OptionPanel/QuestBtn"));
+            Assert.Equal((300, 25), (Session.Player.Coin, Session.Player.Gem));
         }
     }
 }

@@ -108,13 +108,16 @@ public class MiniGameTests
         using (Session s = MiniGame(1))
         {
             MiniGame3 game = GameObject.Find("MINIGAME3").GetComponent<MiniGame3>();
-            s.WaitFor(() => game.GetComponentInChildren<BallScript>() != null);
+            // A contact in the frame the second ball comes: its Start runs first, as the engine runs it before physics.
+            s.WaitFor(() => game.ballCount == 2);
+            s.Do("touch MINIGAME3/Ball(Clone)[1] MINIGAME3/Wheel");
+            int score = game.scoreCount;
             s.Do("wait 0.1");
             BallScript ball = game.GetComponentInChildren<BallScript>();
             string colour = ball.randomColor == 0 ? "Red" : "Brown";
             if ((ball.transform.position.y > 0 ? game.cTop : game.cBot) == colour) s.Do("tap Wheel");
             s.Do("touch MINIGAME3/Ball(Clone) MINIGAME3/Wheel");
-            Assert.Equal((0, "wrong"), (game.scoreCount, LastSound));
+            Assert.Equal((score, "wrong"), (game.scoreCount, LastSound));
         }
     }
 

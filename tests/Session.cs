@@ -37,6 +37,9 @@ public sealed class Session : IDisposable
         return s;
     }
 
+    /// <summary>Exceptions that the test makes the scripts throw on purpose; any other fails it.</summary>
+    public int ExpectedExceptions;
+
     /// <summary>All that the host has printed.</summary>
     public string Output { get { return output.ToString(); } }
 
@@ -64,12 +67,12 @@ public sealed class Session : IDisposable
 
     public void Dispose()
     {
-        Assert0Exceptions();
+        AssertNoOtherExceptions();
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
-    void Assert0Exceptions()
+    void AssertNoOtherExceptions()
     {
-        if (EngineHost.Exceptions > 0) throw new Exception("the scripts threw " + EngineHost.Exceptions + " exception(s):\n" + output);
+        if (EngineHost.Exceptions != ExpectedExceptions) throw new Exception("the scripts threw " + EngineHost.Exceptions + " exception(s):\n" + output);
     }
 }
