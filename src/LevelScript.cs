@@ -289,6 +289,8 @@ public class LevelScript : MonoBehaviour {
 						Debug.Log("Minigame");
 						GenerateMiniGame();
 						inMiniGame = true;
+						PlayerScript.instance.FreezeChar = true;
+						PlayerScript.instance.Jumpable = false;
 					}
 					GenerateLane(CurrentLane,-1);
 				}else if((LevelPass+1)%LevelLap == 0 && forceMiniGame != -2){

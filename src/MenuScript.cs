@@ -531,10 +531,9 @@ public class MenuScript : MonoBehaviour
         else
         {
             // Below the threshold the upgrade is a 1 in (threshold - sum) roll. Example: two
-            // rarity-3 items sum to 6, so Range(0, 2) gives a one in two chance. When the sum
-            // reaches the threshold at rarity 6 or more, the range is empty or negative and Range
-            // returns 0, so this branch also upgrades.
-            if (UnityEngine.Random.Range(0, PowOriginalRarity - TotalRarity) == 0)
+            // rarity-3 items sum to 6, so Range(0, 2) gives a one in two chance. Rarity 6 is the
+            // highest there is, so it never upgrades here either.
+            if (UnityEngine.Random.Range(0, PowOriginalRarity - TotalRarity) == 0 && OriginalRarity < 6)
             {
                 newitem = GameFunction.instance.Weaponlist.RandomWeaponByRarity(OriginalRarity + 1);
             }

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi.Quests;
 using UnityEngine;
@@ -99,6 +100,13 @@ public class MenuTests
             Assert.True(Session.Player.Inventory.Last().Rarity >= 3);
             Assert.Equal(2, Session.Player.a_maxItem);
 
+            // Rarity 6 is the highest: eleven such pieces pass the threshold, yet the merge gives rarity 6 again.
+            s.Do("click ItemShow(Clone)/Egg", "click ItemShow(Clone)/Egg", "click ItemShow(Clone)/Egg", "wait 1", "click ItemShow(Clone)/CloseBtn", "wait 1.5");
+            for (int i = 0; i < 11; i++) Session.Player.Weaponlist.getWeapon(6, "weapon").AddInventory();
+            s.Do("tap Closet");
+            for (int i = 0; i < 11; i++) s.Do("hold " + Inventory + "wand(Clone)[" + i + "]");
+            Assert.True(Task.Run(() => s.Do("click InventoryPanel/MergeBtn", "wait 3")).Wait(10000), "the merge does not end");
+            Assert.Equal((3, 6), (Session.Player.Inventory.Count, Session.Player.Inventory.Last().Rarity));
         }
     }
 

@@ -31,6 +31,7 @@ public class MiniGameTests
         using (Session s = MiniGame(0))
         {
             TapHazardMiniGame game = GameObject.Find("MINIGAME1").GetComponent<TapHazardMiniGame>();
+            Assert.True(PlayerScript.instance.FreezeChar && !PlayerScript.instance.Jumpable);
             while (game.Timer < 10)
             {
                 s.Do("wait 0.5");
@@ -124,12 +125,8 @@ public class MiniGameTests
     [Fact]
     public void TheItemScreen_ThreeTapsCrackTheEgg_ThePrizeShows_AndCloseLetsTheRunGoOn()
     {
-        using (Session s = Session.PastTheStory())
+        using (Session s = MiniGame(0))
         {
-            s.Do("tap Window", "wait 3.2");
-            Session.Level.inMiniGame = true;
-            PlayerScript.instance.FreezeChar = true;
-            PlayerScript.instance.Jumpable = false;
             Session.Level.GiveItemFromMiniGame(0.5f);
             WeaponScript prize = Session.Player.Inventory.Single();
             Assert.True(PlayerScript.instance.Weapon == prize || PlayerScript.instance.Body == prize);
