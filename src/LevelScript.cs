@@ -51,6 +51,7 @@ public class LevelScript : MonoBehaviour {
 	public bool inMiniGame;
 	public bool inAttacking;
 	public bool inDeadScreen;
+	private Coroutine deadScreenCoroutine;
 	
 	//Scene Setting
 	public bool enableDeadScreen = true;
@@ -613,12 +614,12 @@ public class LevelScript : MonoBehaviour {
 		yield return GameFunction.WaitTime[6]; //Playing the Dead Animation
 		Destroy(Scene);
 
-		StartCoroutine(setDeadScreen(false));
+		deadScreenCoroutine = StartCoroutine(setDeadScreen(false));
 	}
 
 
 	private void SetDeadScreen(){
-		StartCoroutine(setDeadScreen(true)); //Lose
+		deadScreenCoroutine = StartCoroutine(setDeadScreen(true)); //Lose
 	}
 
 	private IEnumerator setDeadScreen(bool lose){
@@ -730,7 +731,7 @@ public class LevelScript : MonoBehaviour {
 			}
 		}
 		if (!enableDeadScreen){
-			inDeadScreen = true;
+			inDeadScreen = false;
 		}
 		// Waits until pressBackToMenu clears the flag; the game is saved only after that.
 		while (inDeadScreen){
@@ -826,7 +827,7 @@ public class LevelScript : MonoBehaviour {
 	}
 
 	public void TryAgain(){
-		StopCoroutine(setDeadScreen(true));
+		StopCoroutine(deadScreenCoroutine);
 	}
 
 	public void PostScore(){

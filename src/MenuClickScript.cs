@@ -25,6 +25,9 @@ public class MenuClickScript : MonoBehaviour {
                 menuScript.openInventory(true);
         };
         Closet.GetComponent<LongPressGesture>().LongPressed += (sender, e) => {
+            // A developer's shortcut: a free piece in a development build only.
+            if (!Debug.isDebugBuild)
+                return;
             WeaponScript ws = GameFunction.instance.Weaponlist.RandomWeaponByRarity();
             ws.AddInventory();
             MenuScript.instance.ShowItemScreen(ws);
@@ -39,6 +42,9 @@ public class MenuClickScript : MonoBehaviour {
         };
         Radio.GetComponent<LongPressGesture>().LongPressed += (sender, e) =>
         {
+            // A developer's shortcut: coins, gems and every piece in a development build only.
+            if (!Debug.isDebugBuild)
+                return;
             GameFunction.instance.Gem += 10000;
             GameFunction.instance.Coin += 10000;
             menuScript.setCoinUI();

@@ -548,12 +548,12 @@ public class MenuScript : MonoBehaviour
         if (newitem.Part == "Weapon")
         {
             // Integer division: a leftover of 2 at rarity 3 adds 0 Atk. If every merged item has
-            // rarity 0, OriginalRarity stays 0 and this division throws.
-            newitem.Atk += TotalRarity / OriginalRarity + Mathf.RoundToInt(UnityEngine.Random.Range(0f, 1f) * newitem.BonusAtk);
+            // rarity 0, the leftover is 0 and is divided by 1.
+            newitem.Atk += TotalRarity / Mathf.Max(OriginalRarity, 1) + Mathf.RoundToInt(UnityEngine.Random.Range(0f, 1f) * newitem.BonusAtk);
         }
         else if (newitem.Part == "Body")
         {
-            newitem.Def += TotalRarity / OriginalRarity;
+            newitem.Def += TotalRarity / Mathf.Max(OriginalRarity, 1);
         }
 
         // The coroutine reads itemsPressed and showItem frame by frame, so neither may be cleared
@@ -656,16 +656,17 @@ public class MenuScript : MonoBehaviour
 
     public void SoundPlay(string name)
     {
-        // Only boss_1, boss_2, preboss, story and ending set looping; home and run keep the loop
-        // setting of whatever clip played before.
+        // Each clip sets its own looping: boss_1 and story play once, the others loop.
         audioSource.Stop();
         if (name == "home")
         {
             audioSource.clip = home;
+            audioSource.loop = true;
         }
         else if (name == "run")
         {
             audioSource.clip = run;
+            audioSource.loop = true;
         }
         else if (name == "boss_1")
         {

@@ -35,10 +35,10 @@ public class LookAtCameraBehaviour : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Camera.current can be null outside rendering, so the frame is skipped.
-        if (Camera.current == null) return;
+        // Camera.current is null outside rendering, so the main camera is faced.
+        if (Camera.main == null) return;
         // Uses own height so it only turns about the vertical axis.
-        transform.LookAt(new Vector3 (Camera.current.transform.position.x, transform.position.y, Camera.current.transform.position.z));
+        transform.LookAt(new Vector3 (Camera.main.transform.position.x, transform.position.y, Camera.main.transform.position.z));
     }
 }
 

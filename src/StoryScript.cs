@@ -235,9 +235,9 @@ public class StoryScript : MonoBehaviour {
 			BG.GetComponent<Image> ().CrossFadeAlpha (0.0f, 0f, true);
 			BG.SetActive (true);
 			BG.GetComponent<Image> ().CrossFadeAlpha (1f, 0.5f, true);
-			// CrossFadeAlpha fades the canvas renderer and not Image.color, so this loop only ends
-			// if color.a is already 1.
-			while (BG.GetComponent<Image> ().color.a < 1) {
+			// CrossFadeAlpha fades the canvas renderer and not Image.color, so the renderer's alpha
+			// is waited for.
+			while (BG.GetComponent<Image> ().canvasRenderer.GetAlpha () < 1) {
 				yield return null;
 			}
 			MenuScript.instance.SoundPlay ("home");
@@ -442,10 +442,11 @@ public class StoryScript : MonoBehaviour {
 		} else {
 			close = false;
 		}
-		// The tap handler is attached only for the first showing block, so it is never added twice
-		// while blocks stack.
+		// The tap handler is attached only for the first showing block, and taken off first, so it
+		// is never added twice, also when a tap that closed the blocks shows the next one.
 		if (Showing.Count == 1) {
 			TouchManager.Instance.Layers[0].enabled = true;
+			Camera.main.gameObject.GetComponent<TapGesture> ().Tapped -= tappedHandler;
 			Camera.main.gameObject.GetComponent<TapGesture> ().Tapped += tappedHandler;
 		}
 		// A positive Time blocks taps for that many seconds; a negative Time waits for

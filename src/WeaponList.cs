@@ -33,13 +33,13 @@ public class WeaponList {
 	}
 
 	/// <summary>
-	/// Searches both lists without the last entry of each; the result is an empty WeaponScript when
+	/// Searches both lists without the first entry of each; the result is an empty WeaponScript when
 	/// the code is not found.
 	/// </summary>
 	public WeaponScript getWeapon(string code){
 		List<WeaponScript> Weap = new List<WeaponScript> ();
-		Weap.AddRange (Weapons.GetRange (0, Weapons.Count - 1));
-		Weap.AddRange (Bodys.GetRange (0, Bodys.Count - 1));
+		Weap.AddRange (Weapons.GetRange (1, Weapons.Count - 1));
+		Weap.AddRange (Bodys.GetRange (1, Bodys.Count - 1));
 		return SetWeaponInList (code, Weap);
 	}
 

@@ -79,7 +79,8 @@ public class WeaponScript
 		// Throws if no WeaponSprite registered this Code, since the dictionary indexer has no
 		// fallback.
 		foreach(GameObject sprite in WeaponSprite.sprites[Code]){
-			sprite.SetActive(true);
+			if(sprite!=null)
+				sprite.SetActive(true);
 		}
 	}
 
@@ -264,6 +265,7 @@ public class WeaponScript
 
 
             Debug.Log("Correct" + correct + "/" + numArrows);
+            Camera.main.gameObject.GetComponent<TouchScript.Gestures.FlickGesture>().Flicked -= swipeHandler;
             Camera.main.gameObject.GetComponent<TouchScript.Layers.FullscreenLayer>().enabled = false;
             if (correct < numArrows)
             {

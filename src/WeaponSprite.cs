@@ -39,4 +39,9 @@ public class WeaponSprite : MonoBehaviour {
         gameObject.SetActive(false);
     }
 
+    // Leaves the shared lists with the object, so they keep no destroyed ones.
+    void OnDestroy() {
+        sprites[code].Remove(gameObject);
+    }
+
 }

@@ -138,6 +138,9 @@ public class DecorationTests
             Session.Player.Weaponlist.getWeapon("compass").Equip();
             Assert.True(compass.activeSelf);
             Assert.False(hand.activeSelf);
+            Object.Destroy(compass);
+            s.Do("wait 0.1");
+            Assert.Empty(WeaponSprite.sprites["compass"]);
         }
     }
 

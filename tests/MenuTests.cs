@@ -59,6 +59,9 @@ public class MenuTests
             Assert.Empty(MenuScript.instance.showItem);
 
             s.Do("click ItemShow(Clone)/Egg", "click ItemShow(Clone)/Egg", "click ItemShow(Clone)/Egg", "wait 1", "click ItemShow(Clone)/CloseBtn", "wait 1.5", "hold Closet");
+            Assert.Equal(3, Session.Player.Inventory.Count);
+            Debug.DevelopmentBuildForTest();
+            s.Do("hold Closet");
             Assert.Equal(4, Session.Player.Inventory.Count);
             Assert.NotNull(GameObject.Find("ItemShow(Clone)"));
         }
@@ -67,7 +70,7 @@ public class MenuTests
     [Fact]
     public void GoldDust_CostsByRarityAndPower_AndIsOfferedOnlyWhenAffordable_ForAPieceUsedOnce()
     {
-        using (Session s = Session.PastTheStory(p => { Give(p, "hoodie", "uniform", "hand"); p.Coin = 449; p.Gem = 8; p.Inventory[1].UseTime = 2; }))
+        using (Session s = Session.PastTheStory(p => { Give(p, "hoodie", "uniform"); p.Weaponlist.Weapons[0].AddInventory(); p.Coin = 449; p.Gem = 8; p.Inventory[1].UseTime = 2; }))
         {
             string hoodie = "click InventoryPanel/ScrollBody/Viewport/Content/hoodie(Clone)";
             s.Do("tap Closet", hoodie);
@@ -108,6 +111,12 @@ public class MenuTests
             Assert.True(Task.Run(() => s.Do("click InventoryPanel/MergeBtn", "wait 3")).Wait(10000), "the merge does not end");
             Assert.Equal((3, 6), (Session.Player.Inventory.Count, Session.Player.Inventory.Last().Rarity));
         }
+        // Pieces of rarity 0 alone merge into a piece of rarity 1 or more.
+        using (Session s = Session.PastTheStory(p => { Give(p, "student", "ruler"); p.Inventory.ForEach(i => i.Rarity = 0); }))
+        {
+            s.Do("tap Closet", "hold " + Inventory + "student(Clone)", "hold " + Inventory + "ruler(Clone)", "click InventoryPanel/MergeBtn", "wait 3");
+            Assert.True(Session.Player.Inventory.Single().Rarity >= 1);
+        }
     }
 
     [Fact]
@@ -136,6 +145,9 @@ public class MenuTests
             Assert.Equal(15, Session.Player.Gem);
 
             s.Do("click ShopPanel/CloseBtn", "hold Radio");
+            Assert.Equal((400, 15, 1), (Session.Player.Coin, Session.Player.Gem, Session.Player.Inventory.Count));
+            Debug.DevelopmentBuildForTest();
+            s.Do("hold Radio");
             Assert.Equal((10400, 10015, 17), (Session.Player.Coin, Session.Player.Gem, Session.Player.Inventory.Count));
         }
     }

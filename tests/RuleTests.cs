@@ -39,6 +39,7 @@ public class RuleTests
         Assert.Equal(("Pencil", "Weapon", 10), (pencil.Name, pencil.Part, pencil.Atk));
         Assert.NotSame(list.Weapons[1], pencil);
         Assert.Equal("Teddy", list.getWeapon("teddy").Name);
+        Assert.Equal(("Dream Wand", "Star Pajamas"), (list.getWeapon("wand").Name, list.getWeapon("starpj").Name));
         Assert.Null(list.getWeapon("no such code").Code);
     }
 

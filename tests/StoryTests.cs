@@ -73,6 +73,12 @@ public class StoryTests
             Assert.True(Active("StoryCanvas/CREDIT_1") && MenuScript.isWindowOpen);
             s.Do("tap screen");
             Assert.False(Active("StoryCanvas/CREDIT_1") || MenuScript.isWindowOpen);
+
+            // A block that closes on its tap shows the next queued one, which takes one tap at a time.
+            StoryScript.instance.StoryList.First(set => set.Name == "STORY1").blocks[0].Close = true;
+            StoryScript.instance.showStoryBlock("STORY1");
+            s.Do("tap screen", "tap screen");
+            Assert.True(Active("StoryCanvas/STORY1_2") && Active("StoryCanvas/STORY1_3"));
         }
     }
 

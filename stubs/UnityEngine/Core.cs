@@ -141,7 +141,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine); }
-        public void StopCoroutine(IEnumerator routine) { EngineHost.StopCoroutines(r => r.it == routine); }
+        public void StopCoroutine(Coroutine routine) { EngineHost.StopCoroutines(r => r == routine.routine); }
     }
 
     public class Transform : Component, IEnumerable

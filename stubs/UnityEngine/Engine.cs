@@ -49,6 +49,9 @@ namespace UnityEngine
     /// <summary>To the listeners of Application.logMessageReceived, else to the console.</summary>
     public static class Debug
     {
+        /// <summary>A release build: false, unless a test's own call makes it a development build.</summary>
+        public static bool isDebugBuild { get; internal set; }
+        public static void DevelopmentBuildForTest() { isDebugBuild = true; }
         public static void Log(object message) { Application.Log(message + "", LogType.Log); }
     }
 
@@ -124,8 +127,6 @@ namespace UnityEngine
         {
             get { return EngineHost.SceneObjects().Where(go => go.tag == "MainCamera" && go.activeInHierarchy).Select(go => go.GetComponent<Camera>()).FirstOrDefault(c => c != null); }
         }
-        /// <summary>The camera drawing: the main one.</summary>
-        public static Camera current { get { return main; } }
     }
 
     public struct AnimatorStateInfo
@@ -222,7 +223,7 @@ namespace UnityEngine
     }
 
     public class YieldInstruction { }
-    public sealed class Coroutine : YieldInstruction { }
+    public sealed class Coroutine : YieldInstruction { internal object routine; }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     /// <summary>Game time: it does not end while Time.timeScale is 0.</summary>

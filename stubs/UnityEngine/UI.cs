@@ -21,6 +21,17 @@ namespace UnityEngine.Events
     }
 }
 
+namespace UnityEngine
+{
+    /// <summary>A Graphic's canvas alpha, which CrossFadeAlpha fades.</summary>
+    public class CanvasRenderer
+    {
+        readonly UI.Graphic graphic;
+        internal CanvasRenderer(UI.Graphic graphic) { this.graphic = graphic; }
+        public float GetAlpha() { return graphic.canvasAlpha; }
+    }
+}
+
 namespace UnityEngine.UI
 {
     public class Graphic : Behaviour
@@ -40,7 +51,9 @@ namespace UnityEngine.UI
             fadeStart = ignoreTimeScale ? Time.realtimeAsDouble : Time.timeAsDouble;
         }
 
-        public float canvasAlpha
+        public CanvasRenderer canvasRenderer { get { return new CanvasRenderer(this); } }
+
+        internal float canvasAlpha
         {
             get
             {
