@@ -57,9 +57,9 @@ public class BallScript : MonoBehaviour
 
             // A ball at exactly y = 0 matches neither branch and gets no score and no sound.
             if(gameObject.transform.position.y > 0f){
-                if(mainScript.GetComponent<MiniGame3>().cTop.Equals(ballColor)){
-                    mainScript.GetComponent<MiniGame3>().scoreCount++;
-                    mainScript.GetComponent<MiniGame3>().countText.text =  "" + mainScript.GetComponent<MiniGame3>().scoreCount;
+                if(mainScript.cTop.Equals(ballColor)){
+                    mainScript.scoreCount++;
+                    mainScript.countText.text =  "" + mainScript.scoreCount;
                     Destroy(gameObject);
 
                     PlayerScript.instance.PlaySound(SoundList.instance.correct);
@@ -73,7 +73,7 @@ public class BallScript : MonoBehaviour
             }else if(gameObject.transform.position.y < 0f){
                 if(mainScript.cBot.Equals(ballColor)){
                     mainScript.scoreCount++;
-                    mainScript.countText.text =  "" + mainScript.GetComponent<MiniGame3>().scoreCount;
+                    mainScript.countText.text =  "" + mainScript.scoreCount;
                     Destroy(gameObject);
 
                     PlayerScript.instance.PlaySound(SoundList.instance.correct);

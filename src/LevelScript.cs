@@ -130,7 +130,7 @@ public class LevelScript : MonoBehaviour {
 	}
 
 	public GameObject GenerateLane(int Lane, GameObject LaneGO){
-		GameObject go = Instantiate (LaneGO) as GameObject;
+		GameObject go = Instantiate (LaneGO);
 		go.name += " Lane:" + Lane;
 		// The prefab's own y is kept as an offset above the lane's base height.
 		go.transform.position = new Vector3 (go.transform.position.x, LaneY[Lane] + go.transform.position.y, go.transform.position.z);
@@ -181,7 +181,7 @@ public class LevelScript : MonoBehaviour {
 		}else{
 			random = forceMiniGame;
 		}
-		GameObject gi = Instantiate(MiniGames[random]) as GameObject;
+		GameObject gi = Instantiate(MiniGames[random]);
 		gi.name = MiniGames[random].name;
 	}
 
@@ -434,7 +434,7 @@ public class LevelScript : MonoBehaviour {
 	}
 
 	public IEnumerator BossFight(BossScript bossScript){
-		GameObject Scene = Instantiate(bossScript.Scene) as GameObject;
+		GameObject Scene = Instantiate(bossScript.Scene);
 		GameFunction.instance.lowGraphicSet ();
 
 		//Set Canvas

@@ -124,8 +124,8 @@ public class WeaponScript
 
         if (AttackType == "TAP")
         {
-            GameObject TapCircle_OUT = GameObject.Instantiate(GameFunction.instance.TapSprite, new Vector3(0, 2, -2), Quaternion.identity) as GameObject;
-            GameObject TapCircle_IN = GameObject.Instantiate(GameFunction.instance.TapSprite, new Vector3(0, 2, -2), Quaternion.identity) as GameObject;
+            GameObject TapCircle_OUT = GameObject.Instantiate(GameFunction.instance.TapSprite, new Vector3(0, 2, -2), Quaternion.identity);
+            GameObject TapCircle_IN = GameObject.Instantiate(GameFunction.instance.TapSprite, new Vector3(0, 2, -2), Quaternion.identity);
             TapCircle_IN.GetComponent<CircleCollider2D>().enabled = false;
 
             iTween.ScaleFrom(TapCircle_IN, new Vector3(0, 0, 0), 0.2f);
@@ -175,7 +175,7 @@ public class WeaponScript
         if (AttackType == "RUB")
         {
             PlayerScript.instance.PlaySound(SoundList.instance.eraser);
-            GameObject EraseArea = GameObject.Instantiate(GameFunction.instance.RubSprite, new Vector3(0, 2, -1), Quaternion.identity) as GameObject;
+            GameObject EraseArea = GameObject.Instantiate(GameFunction.instance.RubSprite, new Vector3(0, 2, -1), Quaternion.identity);
 
             EraseArea.GetComponent<TouchScript.Gestures.TransformGesture>().Transformed += moveHandler;
              
@@ -202,13 +202,13 @@ public class WeaponScript
             Debug.Log("Erased" + AttackedValue + "Max" + maxValue);
             // Ratio can exceed 1 when several move events fire in one frame, pushing the bonus
             // past Crit.
-            Dmg = Atk + GameFunction.instance.AtkBonus + Mathf.RoundToInt(((float)AttackedValue / (float)maxValue * Crit));
+            Dmg = Atk + GameFunction.instance.AtkBonus + Mathf.RoundToInt((float)AttackedValue / maxValue * Crit);
             sprite = GameFunction.instance.DmgSprite;
-            if ((float)AttackedValue / (float)maxValue > 0.8f)
+            if ((float)AttackedValue / maxValue > 0.8f)
                 sprite = GameFunction.instance.PerfectSprite;
-            else if ((float)AttackedValue / (float)maxValue > 0.7f)
+            else if ((float)AttackedValue / maxValue > 0.7f)
                 sprite = GameFunction.instance.GreatSprite;
-            else if ((float)AttackedValue / (float)maxValue > 0.6f)
+            else if ((float)AttackedValue / maxValue > 0.6f)
                 sprite = GameFunction.instance.GoodSprite;
 
             GameObject.Destroy(EraseArea);
@@ -228,7 +228,7 @@ public class WeaponScript
                 // 0..3 is the quarter-turn count; swipeHandler uses the same codes for left, down,
                 // right, up.
                 direction[i] = UnityEngine.Random.Range(0, 4);
-                arrows[i] = GameObject.Instantiate(GameFunction.instance.SwipeSprite, new Vector3(-2.5f + (5f * i / (numArrows-1)), 2, 0), Quaternion.AngleAxis(90 * direction[i], Vector3.forward)) as GameObject;
+                arrows[i] = GameObject.Instantiate(GameFunction.instance.SwipeSprite, new Vector3(-2.5f + (5f * i / (numArrows-1)), 2, 0), Quaternion.AngleAxis(90 * direction[i], Vector3.forward));
                 iTween.PunchPosition(arrows[i], new Vector3(UnityEngine.Random.Range(1, 1.5f), UnityEngine.Random.Range(1, 1.5f), UnityEngine.Random.Range(1, 1.5f)), 0.5f);
             }
 
@@ -270,7 +270,7 @@ public class WeaponScript
             if (correct < numArrows)
             {
 
-                Dmg = Atk + GameFunction.instance.AtkBonus + Mathf.RoundToInt(((float)correct / (float)numArrows * Crit));
+                Dmg = Atk + GameFunction.instance.AtkBonus + Mathf.RoundToInt((float)correct / numArrows * Crit);
                 // Any hit deals base damage, but zero correct swipes deals none.
                 if (correct == 0)
                 {
@@ -336,11 +336,11 @@ public class WeaponScript
 	/// </summary>
 	public GameObject getShowContainer(Transform parent){
         GameObject itemcontainer = MenuScript.instance.ItemContainerUI;
-        GameObject Container = GameObject.Instantiate(itemcontainer, Vector3.zero, Quaternion.identity, parent) as GameObject;
+        GameObject Container = GameObject.Instantiate(itemcontainer, Vector3.zero, Quaternion.identity, parent);
 		GameObject Item = Resources.Load("Equipment/ShowUI/"+Code) as GameObject;
 
 
-        GameObject item = (GameObject.Instantiate(Item, Vector3.zero, Quaternion.identity, Container.transform)) as GameObject;
+        GameObject item = GameObject.Instantiate(Item, Vector3.zero, Quaternion.identity, Container.transform);
         item.transform.localPosition = new Vector3(-200f, 0, 0f);
         item.transform.localScale = new Vector3(0.75f, 0.75f, 1f);
         Container.transform.Find("ItemNameTxt").GetComponent<Text>().text = Name + " (" + Part + ")";
@@ -361,7 +361,7 @@ public class WeaponScript
         GameObject Container = null;
         // Returns null when the prefab is missing; callers must check.
         if (ItemSprite != null) {
-            Container = GameObject.Instantiate(ItemSprite, Vector3.zero, Quaternion.identity, parent) as GameObject;
+            Container = GameObject.Instantiate(ItemSprite, Vector3.zero, Quaternion.identity, parent);
             Container.GetComponent<Button>().onClick.AddListener(call);
         }
 		return Container;
